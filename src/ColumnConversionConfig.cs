@@ -1110,6 +1110,8 @@ namespace ZalnoVia.SSIS
                             case DataType.DT_UI2:
                             case DataType.DT_FILETIME:
                             case DataType.DT_NUMERIC:
+                            case DataType.DT_R4:
+                            case DataType.DT_R8:
                                 break;
                             case DataType.DT_I4:
                             case DataType.DT_UI4:

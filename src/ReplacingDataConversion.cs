@@ -1334,7 +1334,12 @@ namespace ZalnoVia.SSIS {
                       }
                       break;
                     case DataType.DT_I4:
-                      //Not Implemented
+                      if (uint32Val <= Int32.MaxValue) {
+                        _outputStandardBuffer.SetInt32(config.RuntimeOutBufferIndex, Convert.ToInt32(uint32Val));
+                      } else {
+                        ComponentMetaData.FireError(0, ComponentMetaData.Name, 
+                          "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                      }
                       break;
                     case DataType.DT_I8:
                       _outputStandardBuffer.SetInt64(config.RuntimeOutBufferIndex, Convert.ToInt64(uint32Val));
@@ -1464,12 +1469,13 @@ namespace ZalnoVia.SSIS {
             // The C# compiler requires this catch to come before the general one. A
             // DoesNotFitBufferException from SetString, including the one rethrown from the
             // boolean-to-string case, is handled under TruncationRowDisposition, not
-            // ErrorRowDisposition. Ignore and redirect both just leave this catch. Any other
-            // disposition throws, which ends ProcessInput for the buffer.
+            // ErrorRowDisposition. Ignore just leaves this catch, redirect sends the row to the
+            // error output. Any other disposition throws, which ends ProcessInput for the buffer.
             switch (config.TruncationRowDisposition) {
               case WRAPPER.DTSRowDisposition.RD_IgnoreFailure:
                 break;
               case WRAPPER.DTSRowDisposition.RD_RedirectRow:
+                this.RedirectRow(buffer, config);
                 break;
               default:
                 throw new Exception("The Replacing Data Conversion component '" + ComponentMetaData.Name + "' failed because truncation occurred, and the truncation row disposition specifies failure on truncation.");
@@ -1483,22 +1489,7 @@ namespace ZalnoVia.SSIS {
               case WRAPPER.DTSRowDisposition.RD_IgnoreFailure:
                 break;
               case WRAPPER.DTSRowDisposition.RD_RedirectRow:
-                //Remove Row from standard output
-                _outputStandardBuffer.RemoveRow();
-                //Add to error output
-                _errorOutputBuffer.AddRow();
-
-                //Copy columns to all configured output buffers
-                foreach(var columnConfig in _runtimeConfiguration.CustomProperties.ColumnConversionConfigs) {
-                  // These are the unconverted input values, copied as objects through the
-                  // indexers. RuntimeErrorBufferIndex is resolved in PrimeOutput only when the
-                  // error output is attached.
-                  _errorOutputBuffer[columnConfig.RuntimeErrorBufferIndex] = buffer[columnConfig.RuntimeInBufferIndex];
-                }
-
-                //Set the error column to the ID of the source buffer that was redirected and the column causing the problem
-                _errorOutputBuffer.SetErrorInfo(_runtimeConfiguration.Outputs.Error.ID, 0,
-                  config.RuntimeInBufferIndex);
+                this.RedirectRow(buffer, config);
                 break;
               default:
                 throw new Exception("The Replacing Data Conversion component '" + ComponentMetaData.Name + "' failed, and the error row disposition specifies failure.");
@@ -1516,6 +1507,31 @@ namespace ZalnoVia.SSIS {
           _errorOutputBuffer.SetEndOfRowset();
         }
       }
+    }
+    #endregion
+
+    #region Private Methods
+    /// <summary>
+    /// Moves the current row from the standard output to the error output, with its original
+    /// values, for a failure in the column of config.
+    /// </summary>
+    private void RedirectRow(PipelineBuffer buffer, ColumnConversionConfig config) {
+      //Remove Row from standard output
+      _outputStandardBuffer.RemoveRow();
+      //Add to error output
+      _errorOutputBuffer.AddRow();
+
+      //Copy columns to all configured output buffers
+      foreach(var columnConfig in _runtimeConfiguration.CustomProperties.ColumnConversionConfigs) {
+        // These are the unconverted input values, copied as objects through the
+        // indexers. RuntimeErrorBufferIndex is resolved in PrimeOutput only when the
+        // error output is attached.
+        _errorOutputBuffer[columnConfig.RuntimeErrorBufferIndex] = buffer[columnConfig.RuntimeInBufferIndex];
+      }
+
+      //Set the error column to the ID of the source buffer that was redirected and the column causing the problem
+      _errorOutputBuffer.SetErrorInfo(_runtimeConfiguration.Outputs.Error.ID, 0,
+        config.RuntimeInBufferIndex);
     }
     #endregion
   }

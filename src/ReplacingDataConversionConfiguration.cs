@@ -121,13 +121,13 @@ namespace ZalnoVia.SSIS
 				}
 
 				// If they have nothing set, let them know to connect this in properly.
-				if( nothingSet == true )
+				if( nothingSet == true && CustomProperties.SuppressWarnings == false )
 				{
 					FireWarning("No columns have conversions applied.  Either define some column conversions, or remove the component from the Data Flow to improve performance.");				
 				}
 				
 				// Report on individual column errors
-				if( validationResult == ColumnConversionConfig.ConversionValidationResultType.Warning )
+				if( validationResult == ColumnConversionConfig.ConversionValidationResultType.Warning && CustomProperties.SuppressWarnings == false )
 				{
 					FireWarning("Some of the conversions specified may cause truncation or conversion errors.  Review the warnings on each individual column to fix the conversion, or adjust the error and/or truncation error handling on the conversions.");
 				}
@@ -268,9 +268,7 @@ namespace ZalnoVia.SSIS
 					// Keep the ErrorCode and ErrorColumn columns; check to see if the rest of the columns are on the list.
 					if( !(column.Name == "ErrorCode" || column.Name == "ErrorColumn") )
 					{
-						// Error columns are looked up by output lineage ID rather than
-						// ErrorLineageID.
-						if( CustomProperties.ColumnConversionConfigs.FindColumnConfigByOutLineageID(column.LineageID) == null )
+						if( CustomProperties.ColumnConversionConfigs.FindColumnConfigByErrorLineageID(column.LineageID) == null )
 						{
 							this.Outputs.Error.OutputColumnCollection.RemoveObjectByIndex(ioutCol);
 						}
@@ -593,7 +591,7 @@ namespace ZalnoVia.SSIS
 				}
 				set
 				{
-					if( _warningsSuppressed != value )
+					if( SuppressWarnings != value )
 					{
 						_warningsSuppressed = value;
 						SuppressWarningsSave();
@@ -614,8 +612,9 @@ namespace ZalnoVia.SSIS
 					}
 
 					// A null value is written on first save even when the flag is false, so the
-					// property always ends up holding a Boolean.
-					if( customProperty.Value == null || (Boolean) customProperty.Value != _warningsSuppressed )
+					// property always ends up holding a Boolean. A flag that was never loaded is
+					// not written over the stored one.
+					if( customProperty.Value == null || (_warningsSuppressedLoaded && (Boolean) customProperty.Value != _warningsSuppressed) )
 					{
 						customProperty.Value = _warningsSuppressed;
 					}
