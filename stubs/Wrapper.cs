@@ -118,7 +118,7 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
 
     public class IDTSInputColumn100 : DtsColumn
     {
-        internal DTSUsageType UsageType;
+        internal DTSUsageType UsageType { get; set; }
 
         public DTSRowDisposition ErrorRowDisposition { get; set; }
 
@@ -240,7 +240,10 @@ namespace Microsoft.SqlServer.Dts.Pipeline.Wrapper
                 column.CopyFrom(upstreamColumn);
                 column.UsageType = usageType;
             }
-            VirtualInputColumnCollection.Where(column => column.LineageID == lineageID).ToList().ForEach(column => column.UsageType = usageType);
+            foreach (IDTSVirtualInputColumn100 column in VirtualInputColumnCollection.Where(column => column.LineageID == lineageID))
+            {
+                column.UsageType = usageType;
+            }
         }
     }
 

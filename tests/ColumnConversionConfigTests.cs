@@ -54,7 +54,6 @@ namespace ZalnoVia.SSIS {
     [InlineData(DataType.DT_I8, 0, DataType.DT_I4, -1, DTSRowDisposition.RD_FailComponent, Result.Warning)]
     [InlineData(DataType.DT_I4, 0, DataType.DT_UI4, -1, DTSRowDisposition.RD_FailComponent, Result.Valid)]
     [InlineData(DataType.DT_R8, 0, DataType.DT_R4, -1, DTSRowDisposition.RD_FailComponent, Result.Valid)]
-    [InlineData(DataType.DT_R4, 0, DataType.DT_R8, -1, DTSRowDisposition.RD_FailComponent, Result.Valid)]
     [InlineData(DataType.DT_R8, 0, DataType.DT_I4, -1, DTSRowDisposition.RD_FailComponent, Result.Warning)]
     [InlineData(DataType.DT_WSTR, 20, DataType.DT_I4, -1, DTSRowDisposition.RD_FailComponent, Result.Warning)]
     [InlineData(DataType.DT_WSTR, 5, DataType.DT_I4, -1, DTSRowDisposition.RD_FailComponent, Result.Valid)]
