@@ -43,12 +43,15 @@ namespace ZalnoVia.SSIS {
         row.Tag = config;
         this.RefreshRow(row);
       }
-      // Check boxes and lists take effect as soon as they change, not when the cell is left.
-      this._grid.CurrentCellDirtyStateChanged += (sender, e) => {
+      // Check boxes and lists take effect as soon as they change, not when the cell is left. Mono
+      // tells of a check box's change by its click alone.
+      EventHandler commit = (sender, e) => {
         if (!(this._grid.CurrentCell is DataGridViewTextBoxCell)) {
           this._grid.CommitEdit(DataGridViewDataErrorContexts.Commit);
         }
       };
+      this._grid.CurrentCellDirtyStateChanged += commit;
+      this._grid.CellContentClick += (sender, e) => commit(sender, e);
       this._grid.CellValueChanged += this.OnCellValueChanged;
 
       this._warningsSuppressed.Text = "Warnings Suppressed";
@@ -74,9 +77,7 @@ namespace ZalnoVia.SSIS {
     }
 
     private void AddComboColumn(string name, string headerText, IEnumerable<string> items) {
-      DataGridViewComboBoxColumn column = new DataGridViewComboBoxColumn { Name = name, HeaderText = headerText, Width = 220 };
-      column.Items.AddRange(items.ToArray());
-      this._grid.Columns.Add(column);
+      this._grid.Columns.Add(new DataGridViewComboBoxColumn { Name = name, HeaderText = headerText, Width = 220, DataSource = items.ToList() });
     }
 
     private void OnCellValueChanged(object sender, DataGridViewCellEventArgs e) {
