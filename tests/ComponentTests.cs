@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ZalnoVia.SSIS {
   public class ComponentTests {
-    private const string ERROR_OUTPUT = "Replacing Data Conversion Error Output";
+    private const string ERROR_OUTPUT = ReplacingDataConversionConfiguration.ReplacingDataConversionOutputList.ERROROUTPUT_NAME;
 
     [Fact]
     public void ProvideComponentPropertiesMakesTheInputOutputsAndCustomProperties() {
@@ -15,7 +15,7 @@ namespace ZalnoVia.SSIS {
 
       Assert.True(metaData.UsesDispositions);
       Assert.Equal(new[] { "Input" }, metaData.InputCollection.Select(input => input.Name));
-      Assert.Equal(new[] { "Output", ERROR_OUTPUT }, metaData.OutputCollection.Select(output => output.Name));
+      Assert.Equal(new[] { "Output", "Replacing Data Conversion Error Output" }, metaData.OutputCollection.Select(output => output.Name));
       Assert.True(metaData.OutputCollection[1].IsErrorOut);
       Assert.Equal(new[] { "ErrorCode", "ErrorColumn" }, metaData.OutputCollection[1].OutputColumnCollection.Select(column => column.Name));
       Assert.Equal(new[] { "Column Conversion Data", "Warnings Suppressed" }, metaData.CustomPropertyCollection.Select(property => property.Name).OrderBy(name => name));

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ZalnoVia.SSIS {
   public class ProcessInputTests {
-    private const string ERROR_OUTPUT = "Replacing Data Conversion Error Output";
+    private const string ERROR_OUTPUT = ReplacingDataConversionConfiguration.ReplacingDataConversionOutputList.ERROROUTPUT_NAME;
 
     [Fact]
     public void EachRowIsConvertedOntoTheOutput() {
