@@ -168,8 +168,13 @@ namespace ZalnoVia.SSIS {
         _outputStandardBuffer.AddRow();
 
         // Each column has its own try, so under RD_IgnoreFailure a failure in one column does not
-        // stop the remaining columns of the same row from being converted.
+        // stop the remaining columns of the same row from being converted. A redirected row is
+        // sent once, so its remaining columns are not converted.
+        bool redirected = false;
         foreach(ColumnConversionConfig config in this._runtimeConfiguration.CustomProperties.ColumnConversionConfigs) {
+          if (redirected) {
+            break;
+          }
           try {
             // A null input writes nothing for this column and raises no error. This is decided
             // before any conversion, so null never reaches a disposition.
@@ -1476,6 +1481,7 @@ namespace ZalnoVia.SSIS {
                 break;
               case WRAPPER.DTSRowDisposition.RD_RedirectRow:
                 this.RedirectRow(buffer, config);
+                redirected = true;
                 break;
               default:
                 throw new Exception("The Replacing Data Conversion component '" + ComponentMetaData.Name + "' failed because truncation occurred, and the truncation row disposition specifies failure on truncation.");
@@ -1490,6 +1496,7 @@ namespace ZalnoVia.SSIS {
                 break;
               case WRAPPER.DTSRowDisposition.RD_RedirectRow:
                 this.RedirectRow(buffer, config);
+                redirected = true;
                 break;
               default:
                 throw new Exception("The Replacing Data Conversion component '" + ComponentMetaData.Name + "' failed, and the error row disposition specifies failure.");

@@ -69,6 +69,20 @@ namespace ZalnoVia.SSIS {
     }
 
     [Fact]
+    public void ARowWhoseTwoColumnsFailIsRedirectedOnce() {
+      DataFlow flow = Flows.Attached(("Amount", DataType.DT_WSTR, 10), ("Price", DataType.DT_WSTR, 10));
+      foreach (string column in new[] { "Amount", "Price" }) {
+        Flows.Configure(flow, column, config => { config.OutDataType = DataType.DT_R8; config.ErrorRowDisposition = DTSRowDisposition.RD_RedirectRow; });
+      }
+      flow.SourceRows.Add(new object[] { "abc", "xyz" });
+
+      Dictionary<string, PipelineBuffer> results = flow.Run();
+
+      Assert.Empty(results["Output"].Rows);
+      Assert.Equal(new[] { new object[] { 0, 0, "abc", "xyz" } }, results[ERROR_OUTPUT].Rows);
+    }
+
+    [Fact]
     public void UnsignedFourByteIntegersConvertToSignedOnesWithinTheirRange() {
       DataFlow flow = Flows.Attached(("Count", DataType.DT_UI4, 0));
       Flows.Configure(flow, "Count", config => config.OutDataType = DataType.DT_I4);
