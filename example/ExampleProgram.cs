@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 
 namespace ZalnoVia.SSIS {
   using Microsoft.SqlServer.Dts.Pipeline;
@@ -15,6 +16,7 @@ namespace ZalnoVia.SSIS {
   /// </summary>
   public static class ExampleProgram {
     private const string CONVERSION_DATA = "Column Conversion Data";
+    private const string WARNINGS_SUPPRESSED = "Warnings Suppressed";
 
     /// <summary>
     /// The type that the CSV's values of each data type are read as.
@@ -57,14 +59,17 @@ namespace ZalnoVia.SSIS {
       }
       flow.AttachSource();
 
-      // A saved package is loaded: its settings become the custom property, and the metadata is
+      // A saved package is loaded: its settings become the custom properties, and the metadata is
       // brought in line with them.
       if (settingsPath != null && File.Exists(settingsPath)) {
-        ConversionData(flow).Value = File.ReadAllText(settingsPath);
+        XElement saved = XElement.Load(settingsPath);
+        Property(flow, CONVERSION_DATA).Value = (string)Saved(saved, CONVERSION_DATA);
+        Property(flow, WARNINGS_SUPPRESSED).Value = (bool)Saved(saved, WARNINGS_SUPPRESSED);
         flow.Component.ReinitializeMetaData();
       }
       if (edit && flow.Edit(null) && settingsPath != null) {
-        File.WriteAllText(settingsPath, (string)ConversionData(flow).Value);
+        new XElement("Properties", new[] { CONVERSION_DATA, WARNINGS_SUPPRESSED }.Select(name =>
+          new XElement("Property", new XAttribute("Name", name), Property(flow, name).Value is string text ? new XCData(text) : Property(flow, name).Value))).Save(settingsPath);
       }
 
       DTSValidationStatus status = flow.Component.Validate();
@@ -90,8 +95,15 @@ namespace ZalnoVia.SSIS {
       return 0;
     }
 
-    private static IDTSCustomProperty100 ConversionData(DataFlow flow) {
-      return flow.ComponentMetaData.CustomPropertyCollection.First(property => property.Name == CONVERSION_DATA);
+    private static IDTSCustomProperty100 Property(DataFlow flow, string name) {
+      return flow.ComponentMetaData.CustomPropertyCollection.First(property => property.Name == name);
+    }
+
+    /// <summary>
+    /// The settings file holds one Property element per custom property, by its name.
+    /// </summary>
+    private static XElement Saved(XElement saved, string name) {
+      return saved.Elements("Property").First(property => (string)property.Attribute("Name") == name);
     }
 
     private static void PrintEvents(DataFlow flow, TextWriter output) {

@@ -21,6 +21,11 @@ namespace ZalnoVia.SSIS {
         "  0 | 1 | Bob | abc | 7 | 2020-11-30",
       };
       Assert.Equal(expected, output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+
+      // With "Warnings Suppressed" set in the settings file, a conversion that may truncate warns of nothing.
+      File.WriteAllText(Path.Combine(folder, "suppressed.xml"), File.ReadAllText(Path.Combine(folder, "settings.xml")).Replace("OutLength=\"11\"", "OutLength=\"3\"").Replace(">false<", ">true<"));
+      ExampleProgram.Run(new[] { Path.Combine(folder, "sample.csv"), Path.Combine(folder, "suppressed.xml") }, output = new StringWriter());
+      Assert.DoesNotContain("Warning", output.ToString());
     }
   }
 }
