@@ -8,12 +8,14 @@ namespace ZalnoVia.SSIS {
   using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
 
   /// <summary>
-  /// The editor dialog: one grid row per column conversion, the "Warnings Suppressed" check box,
-  /// OK and Cancel. A change in a row goes straight to its ColumnConversionConfig, whose setters
-  /// validate again, and the row then shows the config's new values.
+  /// The editor dialog: one grid row per column conversion, under it the current row's output type
+  /// and dispositions as drop-down lists, the "Warnings Suppressed" check box, OK and Cancel. A
+  /// change in a row goes straight to its ColumnConversionConfig, whose setters validate again, and
+  /// the row then shows the config's new values.
   /// </summary>
   public class ReplacingDataConversionForm : Form {
     private readonly DataGridView _grid = new DataGridView();
+    private readonly List<ComboBox> _lists = new List<ComboBox>();
     private readonly CheckBox _warningsSuppressed = new CheckBox();
     private bool _refreshing;
 
@@ -25,26 +27,31 @@ namespace ZalnoVia.SSIS {
       this._grid.Dock = DockStyle.Fill;
       this._grid.AllowUserToAddRows = false;
       this._grid.AllowUserToDeleteRows = false;
+      this._grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
       this._grid.Columns.Add(new DataGridViewImageColumn { Name = "Icon", HeaderText = "", Width = 24 });
       this.AddTextColumn("ColumnName", "Column", true);
       this.AddTextColumn("InputType", "Input Type", true);
       this._grid.Columns.Add(new DataGridViewCheckBoxColumn { Name = "WantToConvert", HeaderText = "Convert" });
-      this.AddComboColumn("OutDataType", "Output Type", DtsDataTypes.DataTypeDescriptions.Select(description => description.CompleteName));
+      this.AddTextColumn("OutDataType", "Output Type", true);
       this.AddTextColumn("OutLength", "Length", false);
       this.AddTextColumn("OutCodePage", "Code Page", false);
       this.AddTextColumn("OutPrecision", "Precision", false);
       this.AddTextColumn("OutScale", "Scale", false);
-      IEnumerable<string> dispositions = DtsRowDispositions.DtsRowDispositionDescriptionsWithoutNotUsed.Select(description => description.Description);
-      this.AddComboColumn("ErrorRowDisposition", "Error", dispositions);
-      this.AddComboColumn("TruncationRowDisposition", "Truncation", dispositions);
+      this.AddTextColumn("ErrorRowDisposition", "Error", true);
+      this.AddTextColumn("TruncationRowDisposition", "Truncation", true);
       this.AddTextColumn("Message", "Validation", true);
+      FlowLayoutPanel lists = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 35 };
+      this.AddList(lists, "OutDataType", "Output Type", DtsDataTypes.DataTypeDescriptions.Select(description => description.CompleteName));
+      IEnumerable<string> dispositions = DtsRowDispositions.DtsRowDispositionDescriptionsWithoutNotUsed.Select(description => description.Description);
+      this.AddList(lists, "ErrorRowDisposition", "Error", dispositions);
+      this.AddList(lists, "TruncationRowDisposition", "Truncation", dispositions);
       foreach (ColumnConversionConfig config in configuration.CustomProperties.ColumnConversionConfigs) {
         DataGridViewRow row = this._grid.Rows[this._grid.Rows.Add()];
         row.Tag = config;
         this.RefreshRow(row);
       }
-      // Check boxes and lists take effect as soon as they change, not when the cell is left. Mono
-      // tells of a check box's change by its click alone.
+      // Check boxes take effect as soon as they change, not when the cell is left. Mono tells of a
+      // check box's change by its click alone.
       EventHandler commit = (sender, e) => {
         if (!(this._grid.CurrentCell is DataGridViewTextBoxCell)) {
           this._grid.CommitEdit(DataGridViewDataErrorContexts.Commit);
@@ -53,6 +60,11 @@ namespace ZalnoVia.SSIS {
       this._grid.CurrentCellDirtyStateChanged += commit;
       this._grid.CellContentClick += (sender, e) => commit(sender, e);
       this._grid.CellValueChanged += this.OnCellValueChanged;
+      this._grid.CurrentCellChanged += (sender, e) => {
+        if (this._grid.CurrentRow != null) {
+          this.RefreshRow(this._grid.CurrentRow);
+        }
+      };
 
       this._warningsSuppressed.Text = "Warnings Suppressed";
       this._warningsSuppressed.AutoSize = true;
@@ -62,6 +74,7 @@ namespace ZalnoVia.SSIS {
       FlowLayoutPanel bottom = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, Height = 35 };
       bottom.Controls.AddRange(new Control[] { cancel, ok, this._warningsSuppressed });
       this.Controls.Add(this._grid);
+      this.Controls.Add(lists);
       this.Controls.Add(bottom);
       this.AcceptButton = ok;
       this.CancelButton = cancel;
@@ -76,8 +89,21 @@ namespace ZalnoVia.SSIS {
       this._grid.Columns.Add(new DataGridViewTextBoxColumn { Name = name, HeaderText = headerText, ReadOnly = readOnly, ValueType = readOnly ? typeof(string) : typeof(int) });
     }
 
-    private void AddComboColumn(string name, string headerText, IEnumerable<string> items) {
-      this._grid.Columns.Add(new DataGridViewComboBoxColumn { Name = name, HeaderText = headerText, Width = 220, DataSource = items.ToList() });
+    /// <summary>
+    /// A drop-down list for the grid column of the same name. It follows the current row, and a
+    /// pick sets that row's cell, as a change in the grid does.
+    /// </summary>
+    private void AddList(FlowLayoutPanel panel, string name, string labelText, IEnumerable<string> items) {
+      ComboBox list = new ComboBox { Name = name, DropDownStyle = ComboBoxStyle.DropDownList, Width = 260 };
+      list.Items.AddRange(items.ToArray<object>());
+      list.SelectedIndexChanged += (sender, e) => {
+        if (!this._refreshing && this._grid.CurrentRow != null && list.SelectedIndex >= 0) {
+          this._grid.CurrentRow.Cells[name].Value = list.SelectedItem;
+        }
+      };
+      panel.Controls.Add(new Label { Text = labelText, AutoSize = true, Margin = new Padding(3, 7, 0, 0) });
+      panel.Controls.Add(list);
+      this._lists.Add(list);
     }
 
     private void OnCellValueChanged(object sender, DataGridViewCellEventArgs e) {
@@ -132,6 +158,9 @@ namespace ZalnoVia.SSIS {
       row.Cells["ErrorRowDisposition"].Value = Description(config.ErrorRowDisposition);
       row.Cells["TruncationRowDisposition"].Value = Description(config.TruncationRowDisposition);
       row.Cells["Message"].Value = config.ConversionValidationMessage;
+      if (row == this._grid.CurrentRow) {
+        this._lists.ForEach(list => list.SelectedIndex = list.Items.IndexOf(row.Cells[list.Name].Value));
+      }
       this._refreshing = false;
     }
 

@@ -24,8 +24,7 @@ namespace ZalnoVia.SSIS {
     }
 
     private static void ChooseOutputType(Form form, string completeName) {
-      DataGridView grid = (DataGridView)form.Controls.Find("Conversions", true).Single();
-      grid.Rows[0].Cells["OutDataType"].Value = completeName;
+      ((ComboBox)form.Controls.Find("OutDataType", true).Single()).SelectedItem = completeName;
     }
 
     private static void Press(Form form, string button) {
