@@ -68,8 +68,8 @@ namespace ZalnoVia.SSIS {
         flow.Component.ReinitializeMetaData();
       }
       if (edit && flow.Edit(null) && settingsPath != null) {
-        new XElement("Properties", new[] { CONVERSION_DATA, WARNINGS_SUPPRESSED }.Select(name =>
-          new XElement("Property", new XAttribute("Name", name), Property(flow, name).Value is string text ? new XCData(text) : Property(flow, name).Value))).Save(settingsPath);
+        new XElement("Properties", new[] { CONVERSION_DATA, WARNINGS_SUPPRESSED }.Select(name => Property(flow, name)).Select(property =>
+          new XElement("Property", new XAttribute("Name", property.Name), property.Value is string text ? new XCData(text) : property.Value))).Save(settingsPath);
       }
 
       DTSValidationStatus status = flow.Component.Validate();
