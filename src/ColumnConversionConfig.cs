@@ -955,7 +955,7 @@ namespace ZalnoVia.SSIS
                         switch (_inDataType)
                         {
                             case DataType.DT_I1:
-                                inSuggestedStringSize = byte.MaxValue.ToString().Length;
+                                inSuggestedStringSize = sbyte.MinValue.ToString().Length;
                                 // The max sizes are value bit counts, one less for signed types,
                                 // used only to compare ranges; for example 31 for a 4-byte signed
                                 // integer against 32 for the unsigned one.

@@ -188,7 +188,8 @@ namespace ZalnoVia.SSIS
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Equal lists hold as many configs, whatever their order.
+            return Count;
         }
     }
 }

@@ -356,8 +356,8 @@ namespace ZalnoVia.SSIS
                     foreach (string expectedInputName in ExpectedInputNames)
                     {
                         // An input is kept only if its name matches an expected name exactly,
-                        // including case.
-                        if (input.Name == expectedInputName)
+                        // including case, and it is the first input of that name.
+                        if (input.Name == expectedInputName && this[expectedInputName] == input)
                         {
                             isExpected = true;
                             break;
@@ -371,8 +371,9 @@ namespace ZalnoVia.SSIS
                 // delete the unexpected inputs
                 foreach (int deletedInputID in deletedInputIDList)
                 {
-                    // Removal is by ID on the component collection. This list is not changed here.
+                    // Removal is by ID, from the component collection and from this list.
                     _componentMetaData.InputCollection.RemoveObjectByID(deletedInputID);
+                    this.RemoveAll(input => input.ID == deletedInputID);
                 }
                 // find any expected inputs not created (maybe corrupted)
                 foreach (string expectedInputName in ExpectedInputNames)
@@ -533,7 +534,7 @@ namespace ZalnoVia.SSIS
                     bool isExpected = false;
                     foreach (string expectedOutputName in ExpectedOutputNames)
                     {
-                        if (output.Name == expectedOutputName)
+                        if (output.Name == expectedOutputName && this[expectedOutputName] == output)
                         {
                             isExpected = true;
                             break;
@@ -547,8 +548,9 @@ namespace ZalnoVia.SSIS
                 // delete the unexpected outputs
                 foreach (int deletedOutputID in deletedOutputIDList)
                 {
-                    // Removal is by ID from the component collection only.
+                    // Removal is by ID, from the component collection and from this list.
                     _componentMetaData.OutputCollection.RemoveObjectByID(deletedOutputID);
+                    this.RemoveAll(output => output.ID == deletedOutputID);
                 }
                 // find any expected outputs not created (maybe corrupted)
                 foreach (string expectedOoutputName in ExpectedOutputNames)

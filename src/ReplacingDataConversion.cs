@@ -209,6 +209,8 @@ namespace ZalnoVia.SSIS {
                       //Not Implemented
                       break;
                     case DataType.DT_I1:
+                      _outputStandardBuffer.SetSByte(config.RuntimeOutBufferIndex, Convert.ToSByte(boolVal));
+                      break;
                     case DataType.DT_UI1:
                       if (boolVal == false) {
                         _outputStandardBuffer.SetByte(config.RuntimeOutBufferIndex, 0);
@@ -273,23 +275,23 @@ namespace ZalnoVia.SSIS {
                       break;
                     case DataType.DT_UI2:
                       if (boolVal == false) {
-                        _outputStandardBuffer.SetInt16(config.RuntimeOutBufferIndex,0);
+                        _outputStandardBuffer.SetUInt16(config.RuntimeOutBufferIndex,0);
                       } else {
-                        _outputStandardBuffer.SetInt16(config.RuntimeOutBufferIndex,1);
+                        _outputStandardBuffer.SetUInt16(config.RuntimeOutBufferIndex,1);
                       }
                       break;
                     case DataType.DT_UI4:
                       if (boolVal == false) {
-                        _outputStandardBuffer.SetInt32(config.RuntimeOutBufferIndex,0);
+                        _outputStandardBuffer.SetUInt32(config.RuntimeOutBufferIndex,0);
                       } else {
-                        _outputStandardBuffer.SetInt32(config.RuntimeOutBufferIndex,1);
+                        _outputStandardBuffer.SetUInt32(config.RuntimeOutBufferIndex,1);
                       }
                       break;
                     case DataType.DT_UI8:
                       if (boolVal == false) {
-                        _outputStandardBuffer.SetInt64(config.RuntimeOutBufferIndex,0);
+                        _outputStandardBuffer.SetUInt64(config.RuntimeOutBufferIndex,0);
                       } else {
-                        _outputStandardBuffer.SetInt64(config.RuntimeOutBufferIndex,1);
+                        _outputStandardBuffer.SetUInt64(config.RuntimeOutBufferIndex,1);
                       }
                       break;
                   }
@@ -326,6 +328,10 @@ namespace ZalnoVia.SSIS {
                       //Not Implemented
                       break;
                     case DataType.DT_I1:
+                      // Convert.ToSByte throws OverflowException outside -128 to 127, which is
+                      // handled under ErrorRowDisposition. The same applies to every DT_I1 output.
+                      _outputStandardBuffer.SetSByte(config.RuntimeOutBufferIndex, Convert.ToSByte(numVal));
+                      break;
                     case DataType.DT_UI1:
                       // The check uses the unrounded value, and Convert.ToByte then rounds half to
                       // even. For example, 255.4 passes and is stored as 255, while 255.5 fails
@@ -333,13 +339,12 @@ namespace ZalnoVia.SSIS {
                       if (numVal >= 0 && numVal <= 255) {
                         _outputStandardBuffer.SetByte(config.RuntimeOutBufferIndex, Convert.ToByte(numVal));
                       } else {
-                        // Out-of-range values are reported through FireError instead of being
-                        // thrown. The catch blocks and row dispositions are not reached for them,
-                        // no value is written to this output column, and the row stays in the
-                        // standard output. Every other range-checked branch in this method follows
-                        // the same pattern.
+                        // Out-of-range values are reported through FireError, then thrown, so the
+                        // general catch below applies ErrorRowDisposition. Every other
+                        // range-checked branch in this method follows the same pattern.
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I2:
@@ -350,6 +355,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I4:
@@ -358,6 +364,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I8:
@@ -366,6 +373,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_R4:
@@ -391,7 +399,7 @@ namespace ZalnoVia.SSIS {
                         // decimal's scale, so 1.50m becomes "1.50". The output column must hold
                         // the full text, sign included.
                         _outputStandardBuffer.SetString(config.RuntimeOutBufferIndex, numVal.ToString());
-                      } catch {
+                      } catch (Exception ex) when (!(ex is DoesNotFitBufferException)) {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
                       }
@@ -402,6 +410,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_UI4:
@@ -410,6 +419,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_UI8:
@@ -418,6 +428,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                   }
@@ -628,7 +639,7 @@ namespace ZalnoVia.SSIS {
                 #region DT_I1, DT_UI1
                 case DataType.DT_I1:
                 case DataType.DT_UI1:
-                  byte byteVal = buffer.GetByte(config.RuntimeInBufferIndex);
+                  short byteVal = config.InDataType == DataType.DT_I1 ? (short)buffer.GetSByte(config.RuntimeInBufferIndex) : buffer.GetByte(config.RuntimeInBufferIndex);
                   switch(config.OutDataType) {
                     case DataType.DT_BOOL:
                       _outputStandardBuffer.SetBoolean(config.RuntimeOutBufferIndex, byteVal != 0);
@@ -650,8 +661,10 @@ namespace ZalnoVia.SSIS {
                       //Not Implemented
                       break;
                     case DataType.DT_I1:
+                      _outputStandardBuffer.SetSByte(config.RuntimeOutBufferIndex, Convert.ToSByte(byteVal));
+                      break;
                     case DataType.DT_UI1:
-                      _outputStandardBuffer.SetByte(config.RuntimeOutBufferIndex, byteVal);
+                      _outputStandardBuffer.SetByte(config.RuntimeOutBufferIndex, Convert.ToByte(byteVal));
                       break;
                     case DataType.DT_I2:
                       _outputStandardBuffer.SetInt16(config.RuntimeOutBufferIndex, Convert.ToInt16(byteVal));
@@ -670,9 +683,9 @@ namespace ZalnoVia.SSIS {
                       break;
                     case DataType.DT_STR:
                     case DataType.DT_WSTR:
-                      // A byte needs up to 3 characters ("255"). A shorter output column makes
-                      // SetString throw DoesNotFitBufferException, which is handled under
-                      // TruncationRowDisposition.
+                      // A byte needs up to 3 characters ("255"), a signed one 4 ("-128"). A shorter
+                      // output column makes SetString throw DoesNotFitBufferException, which is
+                      // handled under TruncationRowDisposition.
                       _outputStandardBuffer.SetString(config.RuntimeOutBufferIndex, byteVal.ToString());
                       break;
                     case DataType.DT_UI2:
@@ -712,12 +725,15 @@ namespace ZalnoVia.SSIS {
                       //Not Implemented
                       break;
                     case DataType.DT_I1:
+                      _outputStandardBuffer.SetSByte(config.RuntimeOutBufferIndex, Convert.ToSByte(int16Val));
+                      break;
                     case DataType.DT_UI1:
                       if (int16Val >= Byte.MinValue && int16Val <= Byte.MaxValue) {
                         _outputStandardBuffer.SetByte(config.RuntimeOutBufferIndex, Convert.ToByte(int16Val));
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I2:
@@ -747,6 +763,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_UI4:
@@ -786,12 +803,15 @@ namespace ZalnoVia.SSIS {
                       //Not Implemented
                       break;
                     case DataType.DT_I1:
+                      _outputStandardBuffer.SetSByte(config.RuntimeOutBufferIndex, Convert.ToSByte(int32Val));
+                      break;
                     case DataType.DT_UI1:
                       if (int32Val >= Byte.MinValue && int32Val <= Byte.MaxValue) {
                         _outputStandardBuffer.SetByte(config.RuntimeOutBufferIndex, Convert.ToByte(int32Val));
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I2:
@@ -800,6 +820,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I4:
@@ -828,6 +849,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_UI4:
@@ -837,6 +859,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_UI8:
@@ -870,12 +893,15 @@ namespace ZalnoVia.SSIS {
                       //Not Implemented
                       break;
                     case DataType.DT_I1:
+                      _outputStandardBuffer.SetSByte(config.RuntimeOutBufferIndex, Convert.ToSByte(int64Val));
+                      break;
                     case DataType.DT_UI1:
                       if (int64Val >= Byte.MinValue && int64Val <= Byte.MaxValue) {
                         _outputStandardBuffer.SetByte(config.RuntimeOutBufferIndex, Convert.ToByte(int64Val));
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I2:
@@ -884,6 +910,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I4:
@@ -892,6 +919,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I8:
@@ -914,6 +942,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_UI4:
@@ -922,6 +951,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_UI8:
@@ -931,6 +961,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                   }
@@ -965,6 +996,8 @@ namespace ZalnoVia.SSIS {
                       //Not Implemented
                       break;
                     case DataType.DT_I1:
+                      _outputStandardBuffer.SetSByte(config.RuntimeOutBufferIndex, Convert.ToSByte(singleVal));
+                      break;
                     case DataType.DT_UI1:
                       // NaN fails both comparisons and is reported as out of range. A value that
                       // passes is rounded half to even by Convert.ToByte, so 254.5 is stored as
@@ -974,6 +1007,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I2:
@@ -982,6 +1016,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I4:
@@ -990,6 +1025,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I8:
@@ -998,6 +1034,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_R4:
@@ -1019,6 +1056,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_UI4:
@@ -1027,6 +1065,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_UI8:
@@ -1035,6 +1074,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                   }
@@ -1068,12 +1108,15 @@ namespace ZalnoVia.SSIS {
                       //Not Implemented
                       break;
                     case DataType.DT_I1:
+                      _outputStandardBuffer.SetSByte(config.RuntimeOutBufferIndex, Convert.ToSByte(doubleVal));
+                      break;
                     case DataType.DT_UI1:
                       if (doubleVal >= Byte.MinValue && doubleVal <= Byte.MaxValue) {
                         _outputStandardBuffer.SetByte(config.RuntimeOutBufferIndex, Convert.ToByte(doubleVal));
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I2:
@@ -1082,6 +1125,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I4:
@@ -1090,6 +1134,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I8:
@@ -1098,6 +1143,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_R4:
@@ -1116,6 +1162,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_UI4:
@@ -1124,6 +1171,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_UI8:
@@ -1132,6 +1180,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                   }
@@ -1159,9 +1208,8 @@ namespace ZalnoVia.SSIS {
                       _outputStandardBuffer.SetDecimal(config.RuntimeOutBufferIndex, Convert.ToDecimal(stringVal));
                       break;
                     case DataType.DT_DBDATE:
-                      // Date parse failures are reported through FireError, not routed by
-                      // ErrorRowDisposition. This is unlike the numeric parses in this block,
-                      // whose exceptions reach the general catch.
+                      // Date parse failures are reported through FireError, then rethrown to the
+                      // general catch, which applies ErrorRowDisposition.
                       try {
                         // Convert.ToDateTime uses the current culture. .Date drops the time of
                         // day, so only midnight of the parsed day is stored.
@@ -1169,6 +1217,7 @@ namespace ZalnoVia.SSIS {
                       } catch (Exception ex) {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + ": " + ex.Message, "", 0, out bool cancel);
+                        throw;
                       }
                       break;
                     case DataType.DT_DATE:
@@ -1178,12 +1227,15 @@ namespace ZalnoVia.SSIS {
                       } catch (Exception ex) {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + ": " + ex.Message, "", 0, out bool cancel);
+                        throw;
                       }
                       break;
                     case DataType.DT_GUID:
                       //Not Implemented
                       break;
                     case DataType.DT_I1:
+                      _outputStandardBuffer.SetSByte(config.RuntimeOutBufferIndex, Convert.ToSByte(stringVal));
+                      break;
                     case DataType.DT_UI1:
                       // Text outside the target range, such as "256" for a byte, throws
                       // OverflowException. Non-numeric or empty text throws FormatException. Both
@@ -1250,12 +1302,15 @@ namespace ZalnoVia.SSIS {
                       //Not Implemented
                       break;
                     case DataType.DT_I1:
+                      _outputStandardBuffer.SetSByte(config.RuntimeOutBufferIndex, Convert.ToSByte(uint16Val));
+                      break;
                     case DataType.DT_UI1:
                       if (uint16Val >= Byte.MinValue && uint16Val <= Byte.MaxValue) {
                         _outputStandardBuffer.SetByte(config.RuntimeOutBufferIndex, Convert.ToByte(uint16Val));
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I2:
@@ -1266,6 +1321,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I4:
@@ -1321,12 +1377,15 @@ namespace ZalnoVia.SSIS {
                       //Not Implemented
                       break;
                     case DataType.DT_I1:
+                      _outputStandardBuffer.SetSByte(config.RuntimeOutBufferIndex, Convert.ToSByte(uint32Val));
+                      break;
                     case DataType.DT_UI1:
                       if (uint32Val >= Byte.MinValue && uint32Val <= Byte.MaxValue) {
                         _outputStandardBuffer.SetByte(config.RuntimeOutBufferIndex, Convert.ToByte(uint32Val));
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I2:
@@ -1336,6 +1395,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I4:
@@ -1344,6 +1404,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I8:
@@ -1365,6 +1426,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_UI4:
@@ -1401,12 +1463,15 @@ namespace ZalnoVia.SSIS {
                       //Not Implemented
                       break;
                     case DataType.DT_I1:
+                      _outputStandardBuffer.SetSByte(config.RuntimeOutBufferIndex, Convert.ToSByte(uint64Val));
+                      break;
                     case DataType.DT_UI1:
                       if (uint64Val >= Byte.MinValue && uint64Val <= Byte.MaxValue) {
                         _outputStandardBuffer.SetByte(config.RuntimeOutBufferIndex, Convert.ToByte(uint64Val));
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I2:
@@ -1417,6 +1482,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I4:
@@ -1425,6 +1491,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_I8:
@@ -1433,6 +1500,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_R4:
@@ -1452,6 +1520,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_UI4:
@@ -1460,6 +1529,7 @@ namespace ZalnoVia.SSIS {
                       } else {
                         ComponentMetaData.FireError(0, ComponentMetaData.Name, 
                           "Unable to convert " + config.InDataType + " to " + config.OutDataType + " - out of range.", "", 0, out bool cancel);
+                        throw new OverflowException();
                       }
                       break;
                     case DataType.DT_UI8:
@@ -1489,8 +1559,8 @@ namespace ZalnoVia.SSIS {
           } catch(Exception ex) {
             // Every exception other than DoesNotFitBufferException lands here and is handled under
             // ErrorRowDisposition. That includes FormatException and OverflowException from the
-            // Convert calls, and the plain Exceptions thrown by the date, DateTime and GUID length
-            // checks.
+            // Convert calls and the range checks, the date parse failures, and the plain Exceptions
+            // thrown by the date, DateTime and GUID length checks.
             switch (config.ErrorRowDisposition) {
               case WRAPPER.DTSRowDisposition.RD_IgnoreFailure:
                 break;

@@ -138,6 +138,7 @@ namespace Microsoft.SqlServer.Dts.Pipeline
 
         public bool GetBoolean(int index) => Convert.ToBoolean(_row[index]);
         public byte GetByte(int index) => Convert.ToByte(_row[index]);
+        public sbyte GetSByte(int index) => Convert.ToSByte(_row[index]);
         public short GetInt16(int index) => Convert.ToInt16(_row[index]);
         public int GetInt32(int index) => Convert.ToInt32(_row[index]);
         public long GetInt64(int index) => Convert.ToInt64(_row[index]);
@@ -154,6 +155,7 @@ namespace Microsoft.SqlServer.Dts.Pipeline
 
         public void SetBoolean(int index, bool value) => _row[index] = value;
         public void SetByte(int index, byte value) => _row[index] = value;
+        public void SetSByte(int index, sbyte value) => _row[index] = value;
         public void SetInt16(int index, short value) => _row[index] = value;
         public void SetInt32(int index, int value) => _row[index] = value;
         public void SetInt64(int index, long value) => _row[index] = value;

@@ -85,7 +85,7 @@ namespace ZalnoVia.SSIS {
     [Fact]
     public void UnsignedFourByteIntegersConvertToSignedOnesWithinTheirRange() {
       DataFlow flow = Flows.Attached(("Count", DataType.DT_UI4, 0));
-      Flows.Configure(flow, "Count", config => config.OutDataType = DataType.DT_I4);
+      Flows.Configure(flow, "Count", config => { config.OutDataType = DataType.DT_I4; config.ErrorRowDisposition = DTSRowDisposition.RD_RedirectRow; });
       flow.SourceRows.Add(new object[] { 5u });
       flow.SourceRows.Add(new object[] { 3000000000u });
       flow.Component.Validate();
@@ -93,8 +93,60 @@ namespace ZalnoVia.SSIS {
 
       Dictionary<string, PipelineBuffer> results = flow.Run();
 
-      Assert.Equal(new[] { new object[] { 5 }, new object[] { null } }, results["Output"].Rows);
+      Assert.Equal(new[] { new object[] { 5 } }, results["Output"].Rows);
+      Assert.Equal(new[] { new object[] { 0, 0, 3000000000u } }, results[ERROR_OUTPUT].Rows);
       Assert.Equal(new[] { "Error: Unable to convert DT_UI4 to DT_I4 - out of range." }, flow.ComponentMetaData.Events);
+    }
+
+    public static TheoryData<DataType, object, DataType, int> Failures => new TheoryData<DataType, object, DataType, int> {
+      { DataType.DT_WSTR, "notadate", DataType.DT_DBDATE, 0 },
+      { DataType.DT_I4, 200, DataType.DT_I1, 0 },
+      { DataType.DT_NUMERIC, 12.50m, DataType.DT_WSTR, 3 },
+    };
+
+    /// <summary>
+    /// A date that does not parse and a value out of a signed byte's range fail the conversion; a
+    /// decimal whose text does not fit truncates. Each goes by its disposition.
+    /// </summary>
+    [Theory]
+    [MemberData(nameof(Failures))]
+    public void AValueThatCannotBeConvertedIsRedirected(DataType inType, object value, DataType outType, int outLength) {
+      DataFlow flow = Flows.Attached(("Value", inType, 10));
+      Flows.Configure(flow, "Value", config => {
+        config.OutDataType = outType;
+        if (outLength > 0) {
+          config.OutLength = outLength;
+        }
+        config.ErrorRowDisposition = DTSRowDisposition.RD_RedirectRow;
+        config.TruncationRowDisposition = DTSRowDisposition.RD_RedirectRow;
+      });
+      flow.SourceRows.Add(new object[] { value });
+
+      Dictionary<string, PipelineBuffer> results = flow.Run();
+
+      Assert.Empty(results["Output"].Rows);
+      Assert.Equal(new[] { new object[] { 0, 0, value } }, results[ERROR_OUTPUT].Rows);
+    }
+
+    public static TheoryData<DataType, object, DataType, object> Conversions => new TheoryData<DataType, object, DataType, object> {
+      { DataType.DT_BOOL, true, DataType.DT_UI2, (ushort)1 },
+      { DataType.DT_I1, (sbyte)-5, DataType.DT_I2, (short)-5 },
+      { DataType.DT_I4, -5, DataType.DT_I1, (sbyte)-5 },
+    };
+
+    /// <summary>
+    /// The value is written with the output type's own setter, a signed byte as a signed byte.
+    /// </summary>
+    [Theory]
+    [MemberData(nameof(Conversions))]
+    public void AValueTakesTheOutputType(DataType inType, object value, DataType outType, object expected) {
+      DataFlow flow = Flows.Attached(("Value", inType, 0));
+      Flows.Configure(flow, "Value", config => config.OutDataType = outType);
+      flow.SourceRows.Add(new object[] { value });
+
+      Dictionary<string, PipelineBuffer> results = flow.Run();
+
+      Assert.Equal(new[] { new object[] { expected } }, results["Output"].Rows);
     }
   }
 }
