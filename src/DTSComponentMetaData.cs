@@ -553,12 +553,12 @@ namespace ZalnoVia.SSIS
                     this.RemoveAll(output => output.ID == deletedOutputID);
                 }
                 // find any expected outputs not created (maybe corrupted)
-                foreach (string expectedOoutputName in ExpectedOutputNames)
+                foreach (string expectedOutputName in ExpectedOutputNames)
                 {
                     bool existing = false;
                     foreach (IDTSOutput100 output in this)
                     {
-                        if (output.Name == expectedOoutputName)
+                        if (output.Name == expectedOutputName)
                         {
                             existing = true;
                             break;
@@ -567,7 +567,7 @@ namespace ZalnoVia.SSIS
                     if (!existing)
                     {
                         // Add skips any name already in this list.
-                        Add(expectedOoutputName);
+                        Add(expectedOutputName);
                     }
                 }
             }
