@@ -10,11 +10,6 @@ namespace ZalnoVia.SSIS
     /// </summary>
     public class DtsRowDispositions
     {
-        /// <summary>
-        /// Default struct: a zero disposition value and a null description.
-        /// </summary>
-        private static readonly DtsRowDispositionDescriptionStruct __empty = new DtsRowDispositionDescriptionStruct();
-
         public struct DtsRowDispositionDescriptionStruct
         {
             readonly Pw.DTSRowDisposition _rowDisposition;

@@ -1556,7 +1556,7 @@ namespace ZalnoVia.SSIS {
               default:
                 throw new Exception("The Replacing Data Conversion component '" + ComponentMetaData.Name + "' failed because truncation occurred, and the truncation row disposition specifies failure on truncation.");
             }
-          } catch(Exception ex) {
+          } catch(Exception) {
             // Every exception other than DoesNotFitBufferException lands here and is handled under
             // ErrorRowDisposition. That includes FormatException and OverflowException from the
             // Convert calls and the range checks, the date parse failures, and the plain Exceptions

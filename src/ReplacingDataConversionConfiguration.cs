@@ -494,11 +494,7 @@ namespace ZalnoVia.SSIS
 							IDTSCustomProperty100 customProperty = this[PROPERTY_NAME_CONVERSION_DATA];
 							if( customProperty != null )
 							{
-								StringBuilder sb = new StringBuilder();
 								XmlSerializer serializer = new XmlSerializer(typeof(ColumnConversionConfigList));
-								XmlWriter xWriter = XmlWriter.Create(sb);
-								XmlSerializerNamespaces ns = new XmlSerializerNamespaces();
-								ns.Add("","");
 
 								string xml = customProperty.Value as String;
 								StringReader xReader = new StringReader(xml);
