@@ -770,7 +770,7 @@ namespace ZalnoVia.SSIS
                                 #region string output
                                 // The check applies unless truncation is ignored, so redirect or
                                 // fail both give a warning below 5 characters.
-                                if (_outLength < 5 && _truncationRowDisposition != DTSRowDisposition.RD_IgnoreFailure)
+                                if (_outLength < bool.FalseString.Length && _truncationRowDisposition != DTSRowDisposition.RD_IgnoreFailure)
                                 {
                                     _conversionValidationResult = ConversionValidationResultType.Warning;
                                     _conversionValidationMessage = _columnName + " only has "

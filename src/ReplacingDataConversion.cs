@@ -336,7 +336,7 @@ namespace ZalnoVia.SSIS {
                       // The check uses the unrounded value, and Convert.ToByte then rounds half to
                       // even. For example, 255.4 passes and is stored as 255, while 255.5 fails
                       // the check. -0.4 also fails, even though it would round to 0.
-                      if (numVal >= 0 && numVal <= 255) {
+                      if (numVal >= Byte.MinValue && numVal <= Byte.MaxValue) {
                         _outputStandardBuffer.SetByte(config.RuntimeOutBufferIndex, Convert.ToByte(numVal));
                       } else {
                         // Out-of-range values are reported through FireError, then thrown, so the
@@ -482,8 +482,8 @@ namespace ZalnoVia.SSIS {
                       // "yyyy-MM-dd" is 10 characters, so the output column needs at least 10. Too
                       // short a column throws a plain Exception, which is handled under
                       // ErrorRowDisposition, not TruncationRowDisposition.
-                      if (config.OutLength >= "yyyy-MM-dd".Length) {
-                        _outputStandardBuffer.SetString(config.RuntimeOutBufferIndex, dateVal.ToString("yyyy-MM-dd"));
+                      if (config.OutLength >= ColumnConversionConfig.STRINGFORMAT_DATE.Length) {
+                        _outputStandardBuffer.SetString(config.RuntimeOutBufferIndex, dateVal.ToString(ColumnConversionConfig.STRINGFORMAT_DATE));
                       } else {
                         throw new Exception("Truncation error converting date to string.");
                       }
